@@ -36,7 +36,7 @@ public class BoidRuleManager : MonoBehaviour
     public void SetBoid(BoidManager m)
     {
         boid = m.boid;
-        pop = m.pop;
+        pop = m.bsum;
 
         if (is_vision_space_global)
         {

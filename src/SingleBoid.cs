@@ -7,6 +7,8 @@ public class SingleBoid : MonoBehaviour
 {
     public Vector3 pos;
     public Vector3 vel; // velocity
+    public float vision_space;
+    public float neighbor_space;
     private Rigidbody rb;
 
     /// <summary>
@@ -129,5 +131,15 @@ public class SingleBoid : MonoBehaviour
     {
         rb.velocity = v;
         vel = rb.velocity;
+    }
+
+    public void SetVisionSpace(float space)
+    {
+        vision_space = space;
+    }
+
+    public void SetNeighborSpace(float space)
+    {
+        neighbor_space = space;
     }
 }
