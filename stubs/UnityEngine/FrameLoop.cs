@@ -24,13 +24,6 @@ namespace UnityEngine
         {
             gameObject.inScene = true;
             scene.Add(gameObject);
-            foreach (Component component in gameObject.components)
-            {
-                if (component is MonoBehaviour behaviour)
-                {
-                    behaviours.Add(behaviour);
-                }
-            }
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace UnityEngine
         public static Object Instantiate(Object original)
         {
             GameObject source = (GameObject)original;
-            GameObject copy = new GameObject(source.name + "(Clone)", false);
+            GameObject copy = new GameObject(source.name + "(Clone)");
             copy.transform.position = source.transform.position;
             copy.transform.rotation = source.transform.rotation;
             copy.transform.localScale = source.transform.localScale;
@@ -31,7 +31,6 @@ namespace UnityEngine
                     field.SetValue(clone, field.GetValue(component));
                 }
             }
-            FrameLoop.Add(copy);
             return copy;
         }
     }
