@@ -199,13 +199,14 @@ public class BoidManager : MonoBehaviour
                 Vector3 p = boid[j].pos;
                 float dis = Vector3.Distance(pos, p); //distance with other boid
 
-                // Register if other boid is too close
-                if (j != i && dis < neighbor_space)
+                // Register if other boid is too close; a boid at the same point (dis 0) gives no
+                // direction to push along, so it is skipped
+                if (j != i && dis > 0 && dis < neighbor_space)
                 {
                     // Compute the rule by matching ratio of different axis
                     Vector3 rule = new Vector3();
                     // The divisions by dis normalise the direction, so the push has magnitude c2
-                    // whatever the distance; coincident boids give dis 0 and skip on j == i only.
+                    // whatever the distance.
                     rule.x = c2 * (pos.x - p.x) / dis;
                     rule.y = c2 * (pos.y - p.y) / dis;
                     rule.z = c2 * (pos.z - p.z) / dis;

@@ -68,7 +68,7 @@ public class BoidTests
     static GameObject[] Named(string name) => FrameLoop.Objects.Where(o => o.name == name).ToArray();
 
     static void AreEqual(Vector3 expected, Vector3 actual) =>
-        Assert.That(Vector3.Distance(expected, actual), Is.LessThan(1e-4f), $"expected {expected}, was {actual}");
+        Assert.That(Vector3.Distance(expected, actual) < 1e-4f, Is.True, $"expected {expected}, was {actual}");
 
     [Test]
     public void FlockStartsInsideTheBoxAndFollowsFlyspace()
@@ -110,6 +110,13 @@ public class BoidTests
         manager.rule2 = true;
         FrameLoop.Step();
         AreEqual(new Vector3(-1, 0, 0), manager.boid[0].vel);
+
+        // Two boids at one point: no direction parts them, so neither is pushed.
+        manager.rule2 = false;
+        Place(manager, new Vector3(0, 0, 0), new Vector3(0, 0, 0), new Vector3(0, 0, 40));
+        manager.rule2 = true;
+        FrameLoop.Step();
+        AreEqual(new Vector3(0, 0, 0), manager.boid[0].vel);
 
         // Alignment: c3 0.125 of the others' mean velocity (0, 0, 8), the rest its own.
         manager.rule2 = false;
