@@ -68,7 +68,7 @@ public class BoidTests
     static GameObject[] Named(string name) => FrameLoop.Objects.Where(o => o.name == name).ToArray();
 
     static void AreEqual(Vector3 expected, Vector3 actual) =>
-        Assert.That(Vector3.Distance(expected, actual) < 1e-4f, Is.True, $"expected {expected}, was {actual}");
+        Assert.That(Vector3.Distance(expected, actual), Is.Not.NaN.And.LessThan(1e-4f), $"expected {expected}, was {actual}");
 
     [Test]
     public void FlockStartsInsideTheBoxAndFollowsFlyspace()
@@ -82,7 +82,7 @@ public class BoidTests
             Assert.That(boid.pos.x, Is.InRange(-edge, edge));
             Assert.That(boid.pos.z, Is.InRange(-edge, edge));
             Assert.That(boid.pos.y, Is.Zero);
-            Assert.That(Vector3.Magnitude(boid.vel), Is.LessThanOrEqualTo(BoidManager.velmax + 1e-3f));
+            Assert.That(Vector3.Magnitude(boid.vel), Is.Not.NaN.And.LessThanOrEqualTo(BoidManager.velmax + 1e-3f));
         }
         // Spread over the box, farther than the first frame's step from the origin.
         Assert.That(manager.boid.Select(b => Vector3.Magnitude(b.pos)), Has.Some.GreaterThan(5));
