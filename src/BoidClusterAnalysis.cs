@@ -84,12 +84,12 @@ public class BoidClusterAnalysis : MonoBehaviour
         // Degree raising operation of matrices
         // Final connectivity relationship is stored in matrix high_connect[][]
         // By comparing with the initial data in matrix connect[][]
-        bool m_flag;
+        bool no_change;
         // Repeats until a full pass adds nothing; with pop boids this is O(pop^3) per pass, so
         // cost grows fast with bsum.
         while (true)
         {
-            m_flag = true;
+            no_change = true;
             for (int i = 0; i < pop; i++)
             {
                 for (int j = 0; j < pop; j++)
@@ -103,13 +103,13 @@ public class BoidClusterAnalysis : MonoBehaviour
                                 // The diagonal can become true here via i->j->i, so only boids
                                 // with a neighbour reach themselves.
                                 high_connect[i][k] = true;
-                                m_flag = false;
+                                no_change = false;
                             }
                         }
                     }
                 }
             }
-            if (m_flag)
+            if (no_change)
             {
                 break;
             }
@@ -117,7 +117,7 @@ public class BoidClusterAnalysis : MonoBehaviour
 
 
         // Classify aggregated groups one by one
-        int a_n = -1; // number of count groups
+        int sub_index = -1; // index in subpop[] of the group being counted
         bool[] checkflag = new bool[pop];
         int[] subpop = new int[pop];
         int[] subcluster = new int[pop];
@@ -136,7 +136,7 @@ public class BoidClusterAnalysis : MonoBehaviour
         {
             if (!checkflag[i])
             {
-                a_n = a_n + 1;
+                sub_index = sub_index + 1;
 
                 // First registration of classified groups
                 checkflag[i] = true;
@@ -147,16 +147,16 @@ public class BoidClusterAnalysis : MonoBehaviour
                         checkflag[j] = true;
                         // Counts members including i itself only when i has a neighbour, e.g. a
                         // pair gives 2 and a lone boid 0.
-                        subpop[a_n]++;
+                        subpop[sub_index]++;
                     }
                 }
 
                 // Registration of effective cluster (with more boids than minimum number)
                 // in array id_group[]
-                if (subpop[a_n] >= minimumpop)
+                if (subpop[sub_index] >= minimumpop)
                 {
                     group++;
-                    subcluster[group - 1] = subpop[a_n];
+                    subcluster[group - 1] = subpop[sub_index];
                     // Only clusters meeting minimumpop receive ids; smaller ones are checked off
                     // but left at -1.
                     id_group[i] = group - 1;
